@@ -6,14 +6,12 @@ using KWAnalytics.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using KWGameSettings.GameSettings;
-using GunPuzzle.Preferences;
-using KWCore.PersistentStorage;
 
 /// <summary>
 /// This class is the bridge between gameplay events and UI.
 /// Here we can show UI stuff when certain gameplay events happen.
 /// </summary>
-public class GameScreen : UI.Screen
+public class GameScreen : KWCore.UI.Screen
 {
 	/// <summary>
 	/// Name of the animation clip for FTUE 01 screen
@@ -300,7 +298,7 @@ public class GameScreen : UI.Screen
         m_stageComplete.gameObject.SetActive(true);
         m_stageComplete.PlayStageWinAnimation(() =>
         {
-            Umbrella.Instance.Ads.ShowInterstitialAd("interstitial_end_level");
+            Umbrella.Instance.Ads.TryToShowInterstitial("interstitial_end_level");
             m_stageComplete.gameObject.SetActive(false);
 
             // Runs only after the win animation callback, once the stage UI is hidden.
@@ -346,7 +344,7 @@ public class GameScreen : UI.Screen
         // then resets the level and fades back out.
         FadeIn(() => {
 
-            Umbrella.Instance.Ads.ShowInterstitialAd("interstitial_retry", () =>
+            Umbrella.Instance.Ads.TryToShowInterstitial("interstitial_retry", () =>
             {
                 // Sent to the LevelManager
                 MonoSingleton<LevelManager>.Instance.ResetCurrentLevel();

@@ -1,6 +1,7 @@
 using KWCore;
 using KWCore.UI;
 using KWGameSettings;
+using GameSettings = KWGameSettings.GameSettings;
 using System;
 using System.Collections;
 using UnityEngine;

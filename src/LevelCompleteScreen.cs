@@ -1,7 +1,6 @@
 using KWCore;
 using KWCore.UI;
 using KWCore.Utils;
-using KWCore.FireBase;
 using UnityEngine;
 using UnityEngine.UI;
 

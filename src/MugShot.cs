@@ -1,7 +1,6 @@
 using KWCore;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 
 public class MugShot : MonoBehaviour
 {

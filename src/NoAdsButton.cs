@@ -3,6 +3,7 @@ using KWAds;
 using KWCore;
 using KWCore.UI;
 using KWMarket;
+using Events = KWMarket.Events;
 using UnityEngine;
 
 /// <summary>

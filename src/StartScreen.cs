@@ -6,8 +6,6 @@ using KWCore.Utils;
 using KWGameplay;
 using KWMarket;
 using KWServer.Requests;
-using KWServer.Serializable;
-using DataManager.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

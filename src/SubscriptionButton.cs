@@ -3,6 +3,7 @@ using KWCore.UI;
 using KWCore.Utils;
 using KWGameSettings.GameSettings;
 using KWMarket;
+using Events = KWMarket.Events;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Facebook.Unity;
-using UnityEngine.Events;
 using UnityEngine.Networking;
 using KWGameplay;
 

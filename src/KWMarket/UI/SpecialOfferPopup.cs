@@ -5,7 +5,6 @@ using KWCore.Utils;
 using KWMarket.Market;
 using KWServer.Requests;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using KWCore;
 using KWCore.UI;
 using KWCore.Utils;
-using UI;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -1,0 +1,6 @@
+public enum GameStates
+{
+    STATE_MENU,
+    STATE_PLAY,
+    INBETWEEN_STAGES
+}

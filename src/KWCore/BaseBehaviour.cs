@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace KWCore
+{
+    public class BaseBehaviour : MonoBehaviour
+    {
+        protected virtual void OnDestroy()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace KWCore.UI
+{
+    public class PopUpSettings : PopUpBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace KWGDPR.GDPR
+{
+	public class GDPRManager
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace KWMarket.Market
+{
+    [Serializable]
+    public class Product
+    {
+        public string productCode;
+        public string localizedPrice;
+    }
+}
