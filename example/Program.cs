@@ -63,12 +63,13 @@ while ((line = Console.ReadLine()) != null)
     }
 }
 
-// A button press: calls the public method on the first active component of that type, then runs the frame.
+// A button press: calls the public method on the first active component of that type (an int argument is taken
+// as the parameter's type: a number or a flag), then runs the frame.
 void Press(string target, object[] args)
 {
     string[] parts = target.Split('.');
     Type type = game.GetTypes().FirstOrDefault(t => t.Name == parts[0] && typeof(Component).IsAssignableFrom(t));
-    MethodInfo method = type?.GetMethod(parts.Length > 1 ? parts[1] : "", BindingFlags.Public | BindingFlags.Instance, args.Select(a => a.GetType()).ToArray());
+    MethodInfo method = type?.GetMethods().FirstOrDefault(m => m.Name == parts.Last() && m.GetParameters().Length == args.Length);
     UnityEngine.Object component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
     if (method == null || !component)
     {
@@ -77,7 +78,7 @@ void Press(string target, object[] args)
     }
     try
     {
-        method.Invoke(component, args);
+        method.Invoke(component, args.Select((a, i) => Convert.ChangeType(a, method.GetParameters()[i].ParameterType)).ToArray());
     }
     catch (TargetInvocationException e)
     {

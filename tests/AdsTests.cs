@@ -16,6 +16,12 @@ public class AdsTests : GameTest
     private class EmptyNetwork : AdsProviderBase
     {
         public int bannerLoads;
+        public bool capped;
+
+        public override bool IsInterstitialPlacementCapped(string location)
+        {
+            return capped;
+        }
 
         public override void LoadBanner()
         {
@@ -76,6 +82,10 @@ public class AdsTests : GameTest
         Assert.Equal(4, callbacks);
         Assert.Contains("Analytics: ad_interstitial_not_loaded location=interstitial_retry", Log);
         Assert.Equal(1, Count("interstitial shown"));
+
+        Serve("m_interstitialAdsProvider", new EmptyNetwork { capped = true });
+        Assert.False(Ads.TryToShowInterstitial("interstitial_retry", () => callbacks++));
+        Assert.Equal(4, callbacks);
     }
 
     [Fact]
