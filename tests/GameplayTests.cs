@@ -11,6 +11,17 @@ public class GameplayTests : GameTest
         return Find<GameScreen>().GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(animation);
     }
 
+    /// <summary>
+    /// Boots on the first boss stage, wins it and waits for the level reward.
+    /// </summary>
+    private static void WinTheBossLevel()
+    {
+        Boot(level: 3);
+        Wait(0.2f);
+        GameplayEvents.SendLevelComplete();
+        Wait(1.1f);
+    }
+
     [Fact]
     public void J1_StartScreen_ShowsTheLevelTheBossesAndTheStartButtonAfterATenthOfASecond()
     {
@@ -155,10 +166,7 @@ public class GameplayTests : GameTest
     public void J8_WinBossLevel_TheThirdLevelOffersAFivefoldVideoPaidOnce()
     {
         PlayerPrefs.SetInt("LEVELS_WITHOUT_GEM_MULTIPLIER", 2);
-        Boot(level: 3);
-        Wait(0.2f);
-        GameplayEvents.SendLevelComplete();
-        Wait(1.1f);
+        WinTheBossLevel();
         Assert.Equal("Claim x5", Text("GameScreen/m_levelComplete/m_claimText"));
         Assert.False(View("GameScreen/m_levelComplete/m_noThanks").activeSelf);
         Wait(1.5f);
@@ -177,10 +185,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void LevelReward_WithoutTheOfferClaimsTheBaseAmountAndIgnoresTheVideo()
     {
-        Boot(level: 3);
-        Wait(0.2f);
-        GameplayEvents.SendLevelComplete();
-        Wait(1.1f);
+        WinTheBossLevel();
         Assert.Equal("Claim", Text("GameScreen/m_levelComplete/m_claimText"));
         Assert.False(View("GameScreen/m_levelComplete/m_videoIcon").activeSelf);
         Find<LevelComplete>().OnVideoPressed();
@@ -213,10 +218,7 @@ public class GameplayTests : GameTest
     public void J10_LevelCompleteScreen_ShowsTheBossesUnlocksACosmeticAndStartsTheNewWorld()
     {
         PlayerPrefs.SetInt("gems", 15);
-        Boot(level: 3);
-        Wait(0.2f);
-        GameplayEvents.SendLevelComplete();
-        Wait(1.1f);
+        WinTheBossLevel();
         Find<LevelComplete>().OnClaimPressed();
         Wait(1.1f);
         Assert.Equal("Big Tony", Text("LevelCompleteScreen/m_mugShot/m_text"));

@@ -45,7 +45,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
-            List<Component> live = s_objects.Where(o => o.activeInHierarchy).SelectMany(o => o.m_components).ToList();
+            List<Component> live = ActiveComponents();
             foreach (Component component in live.Where(c => !c.m_started))
             {
                 if (Alive(component))
@@ -90,7 +90,7 @@ namespace UnityEngine
         /// </summary>
         public static void ApplicationPause(bool paused)
         {
-            foreach (Component component in s_objects.Where(o => o.activeInHierarchy).SelectMany(o => o.m_components).ToList())
+            foreach (Component component in ActiveComponents())
             {
                 Send(component, "OnApplicationPause", paused);
             }
@@ -116,6 +116,11 @@ namespace UnityEngine
             Application.platform = RuntimePlatform.Android;
             Application.targetFrameRate = -1;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        internal static List<Component> ActiveComponents()
+        {
+            return s_objects.Where(o => o.activeInHierarchy).SelectMany(o => o.m_components).ToList();
         }
 
         private static bool Alive(Component component)

@@ -59,7 +59,7 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            return Engine.s_objects.Where(o => o.activeInHierarchy).SelectMany(o => o.m_components).FirstOrDefault(type.IsInstanceOfType);
+            return Engine.ActiveComponents().FirstOrDefault(type.IsInstanceOfType);
         }
     }
 

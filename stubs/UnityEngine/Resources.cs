@@ -59,11 +59,15 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (field.IsDefined(typeof(SerializeField)) && field.FieldType.IsArray)
+                        if (!field.IsDefined(typeof(SerializeField)))
+                        {
+                            continue;
+                        }
+                        if (field.FieldType.IsArray)
                         {
                             field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
                         }
-                        else if (field.IsDefined(typeof(SerializeField)) && typeof(Object).IsAssignableFrom(field.FieldType) && field.GetValue(component) == null)
+                        else if (typeof(Object).IsAssignableFrom(field.FieldType) && field.GetValue(component) == null)
                         {
                             Transform holder = component.transform.m_children.FirstOrDefault(c => c.gameObject.name == field.Name);
                             if (holder == null)
