@@ -99,7 +99,7 @@ public class GameScreen : KWCore.UI.Screen
     //Request to only show the waiting timer for tap to try again when the player has pushed the try again button at least once
     private void TryShowTimeOut()
     {
-        if (m_timeout != null)
+        if (m_timeout != null && !m_skipThisLevel)
         {
             StopCoroutine(m_timeout);
         }
@@ -311,7 +311,7 @@ public class GameScreen : KWCore.UI.Screen
     private System.Collections.IEnumerator DelaySuccess(System.Action callBack)
     {
         // Realtime wait, so the delay still runs if gameplay time is scaled or paused.
-        yield return new WaitForSecondsRealtime((int) (Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.endOfStageDelay / 1000));
+        yield return new WaitForSecondsRealtime(Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.endOfStageDelay / 1000f);
         callBack();
     }
 

@@ -101,6 +101,7 @@ public class LevelComplete : MonoBehaviour
         }
         else
         {
+            m_claim.gameObject.SetActive(false);
             m_animator.PlayAnimation(ANIM_YOUWIN, callback, 0f, false);
         }
     }

@@ -38,7 +38,7 @@ public class StageComplete : MonoBehaviour
     {
         GameSettings.GameSettings settings = Ellavio.GetGameSettings();
 
-        m_claim.gameObject.SetActive(!settings.gemSettings.autoAwardGems);
+        m_claim.gameObject.SetActive(!settings.gemSettings.autoAwardGems && settings.gemSettings.gemsEnabled && settings.gemSettings.stageCompleteGems > 0);
     }
 
     /// <summary>
@@ -74,6 +74,7 @@ public class StageComplete : MonoBehaviour
         }
         else
         {
+            m_claim.gameObject.SetActive(false);
             m_animator.PlayAnimation(ANIM_YOUWIN, callback, 0f, false);
         }
 

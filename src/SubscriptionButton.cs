@@ -25,9 +25,6 @@ public class SubscriptionButton : BaseBehaviour
         Events.MarketEvents.ProductsFetched += CheckSubscription;
 
         CheckSubscription();
-        // Runs after CheckSubscription, so the button always ends Awake hidden; only a later
-        // market event can show it.
-        m_vipButton.gameObject.SetActive(false);
     }
 
     /// <summary>

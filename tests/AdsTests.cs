@@ -116,6 +116,7 @@ public class AdsTests : GameTest
         Assert.Empty(results);
         Wait(0.2f);
         Assert.Equal("reward", skippedAt);
+        Assert.False(Ads.AdStarted);
 
         Ads.ShowUserRequestedAd("reward", results.Add);
         AdsProviderBase.OnRewardedVideoAdShowFailedEvent(520, "no internet");
@@ -158,6 +159,12 @@ public class AdsTests : GameTest
         Wait(2f);
         Assert.False(Ads.DoesUserHaveFreeAdTime());
         Assert.Equal(2, Count("[ironsource] banner shown"));
+
+        Ads.GiveFreeNoAdsTime(1000);
+        Wait(60f);
+        Ads.GiveFreeNoAdsTime(60000);
+        Wait(30f);
+        Assert.True(Ads.DoesUserHaveFreeAdTime());
     }
 
     [Fact]

@@ -122,7 +122,9 @@ public class GameplayTests : GameTest
         Assert.False(View("GameScreen/m_skipLevelButton").activeSelf);
 
         Find<TouchArea>().OnPointerDown();
-        Wait(4.9f);
+        Wait(2f);
+        Find<TouchArea>().OnPointerDown();
+        Wait(2.9f);
         Assert.False(View("GameScreen/m_skipLevelButton").activeSelf);
         Wait(0.2f);
         Assert.True(View("GameScreen/m_skipLevelButton").activeSelf);
@@ -160,6 +162,24 @@ public class GameplayTests : GameTest
         Wait(1.2f);
         Assert.False(View("GameScreen/m_stageComplete/m_claim").activeSelf);
         Assert.Equal(2, GemManager.Instance.gems);
+    }
+
+    [Fact]
+    public void Rewards_WithGemsDisabledOfferNoClaimAndPayNothing()
+    {
+        Boot(level: 2);
+        Settings.gemSettings.gemsEnabled = false;
+        Wait(0.2f);
+        GameplayEvents.SendLevelComplete();
+        Wait(1.2f);
+        Assert.False(View("GameScreen/m_stageComplete/m_claim").activeSelf);
+        Assert.Equal("Boss1", SceneManager.GetActiveScene().name);
+        GameplayEvents.SendLevelComplete();
+        Wait(1f);
+        Assert.False(View("GameScreen/m_levelComplete/m_claim").activeSelf);
+        Frame();
+        Assert.NotNull(Find<LevelCompleteScreen>());
+        Assert.Equal(0, GemManager.Instance.gems);
     }
 
     [Fact]

@@ -76,7 +76,9 @@ public class MarketTests : GameTest
         Frame();
         Assert.True(View("StartScreen/SubscriptionButton/m_vipButton").activeSelf);
         Find<SubscriptionPopUp>().Close();
+        GameScreenManager.ReplaceScreen(GameScreenManager.ScreenID.START_SCREEN, false);
         Frame();
+        Assert.True(View("StartScreen/SubscriptionButton/m_vipButton").activeSelf);
         Find<SubscriptionButton>().OnVIPPressed();
         Assert.NotNull(Find<SubscriptionPopUp>());
         Assert.Contains("Analytics: subscription_popup_shown", Log);

@@ -83,6 +83,7 @@ namespace KWAds.Ads
 		private bool m_bannerLoadingOrShowing = false;
 		private bool m_bannerLoaded = false;
 		private IEnumerator m_skippedWaitCoroutine;
+		private IEnumerator m_waitLoadBannerCoroutine;
 		private AdsCheckCanShow m_adsCheckCanShow;
 		private bool m_forceCheckForCrossPromoCounter;
 		private Coroutine m_bannerCountDownTimerCoroutine;
@@ -103,8 +104,8 @@ namespace KWAds.Ads
 		{
 			m_gdprManager = gdprManager;
 
-			// The GDPR manager may be set before or after Initialise. When it is set afterwards,
-			// Initialise's new checker does not receive it.
+			// The GDPR manager may be set before or after Initialise. When it is set before,
+			// Initialise hands it to its new checker.
 			if (m_adsCheckCanShow != null)
 			{
 				m_adsCheckCanShow.SetGDPRManager(m_gdprManager);
@@ -116,6 +117,7 @@ namespace KWAds.Ads
 			// This must be created before any show or banner call, since those dereference it
 			// without checks.
 			m_adsCheckCanShow = new AdsCheckCanShow();
+			m_adsCheckCanShow.SetGDPRManager(m_gdprManager);
 
 			InitProviders();
 
@@ -667,10 +669,13 @@ namespace KWAds.Ads
 		private void FailedLoadBanner()
 		{
 			m_bannerLoadingOrShowing = false;
-			// StopCoroutine with a new IEnumerator does not match the running one, so the earlier
-			// wait is not stopped. Repeated failures can leave several waits pending.
-			MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(WaitLoadBanner());
-			MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(WaitLoadBanner());
+			// The earlier wait is stopped, so repeated failures leave one wait pending.
+			if(m_waitLoadBannerCoroutine != null)
+			{
+				MonoSingleton<CoroutineHelper>.Instance.StopCoroutine(m_waitLoadBannerCoroutine);
+			}
+			m_waitLoadBannerCoroutine = WaitLoadBanner();
+			MonoSingleton<CoroutineHelper>.Instance.StartCoroutine(m_waitLoadBannerCoroutine);
 		}
 
 		IEnumerator WaitLoadInterstitial()
@@ -712,6 +717,7 @@ namespace KWAds.Ads
 				AdEvents.SendRewardAdSkipped(m_currentAdRewardLocation);
 				AdEvents.SendAdShownEvent(m_currentAdRewardLocation);
 				Umbrella.Instance.Analytics.SendEvent("ad_reward_skipped", "location", m_currentAdRewardLocation);
+				OnAdFinished();
 			}
 
 			m_skippedWaitCoroutine = null;
@@ -725,13 +731,13 @@ namespace KWAds.Ads
 		{
 			// Grants add up while free time is active. Otherwise the end time starts from now:
 			// 60000 at epoch T gives T+60000.
-			if(m_freeNoAdsEndTime > 0)
+			if(m_freeNoAdsEndTime >= TimeUtils.GetEpochTimeMills())
 			{
 				m_freeNoAdsEndTime += timeToAdd;
 			}
 			else
 			{
-				m_freeNoAdsEndTime = timeToAdd + m_freeNoAdsEndTime + TimeUtils.GetEpochTimeMills();
+				m_freeNoAdsEndTime = timeToAdd + TimeUtils.GetEpochTimeMills();
 			}
 
 			LoadBanner();

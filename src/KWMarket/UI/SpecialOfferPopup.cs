@@ -55,8 +55,8 @@ namespace KWMarket.UI
             m_subtitleText.text = specialOffer.subtitle;
             m_bodyText.text = specialOffer.body;
             Product previousProduct;
-            // With no old product code, both old-price labels are hidden. With a code whose
-            // product is not found, they stay active with whatever text the prefab holds.
+            // With no old product code, or a code whose product is not found, both old-price
+            // labels are hidden.
             if (string.IsNullOrEmpty(specialOffer.oldProductCode))
             {
                 m_offerText.gameObject.SetActive(false);
@@ -70,6 +70,11 @@ namespace KWMarket.UI
                 {
                     m_offerText.text = previousProduct.localizedPrice;
                     m_offerDescriptorText.text = specialOffer.previousPricingDescriptor;
+                }
+                else
+                {
+                    m_offerText.gameObject.SetActive(false);
+                    m_offerDescriptorText.gameObject.SetActive(false);
                 }
             }
             // CTA button used to buy the new price.
