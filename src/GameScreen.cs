@@ -63,11 +63,11 @@ public class GameScreen : KWCore.UI.Screen
     [SerializeField] private Button m_retryButton;
     [SerializeField] private Text m_tip;
     private UIAnimator m_animator;
-    private Animator m_retyrButtonAnim;
+    private Animator m_retryButtonAnim;
     private Coroutine m_timeout;
     private bool m_ftue;
     private bool m_levelCompleted;
-    private bool m_fute01;
+    private bool m_ftue01;
     /// <summary>
     /// Starts true so touches before the first retry or level transition do not restart the skip
     /// timer; ReloadScene and GameplayEvents_LevelTransitionFinished set it false.
@@ -78,7 +78,7 @@ public class GameScreen : KWCore.UI.Screen
     private void Awake()
     {
         m_animator = GetComponent<UIAnimator>();
-        m_retyrButtonAnim = m_retryButton.gameObject.GetComponentInChildren<Animator>();
+        m_retryButtonAnim = m_retryButton.gameObject.GetComponentInChildren<Animator>();
         m_levelNumber.text = string.Format(Umbrella.Instance.Localisation.GetLocalisedString("Generic.Level"), MonoSingleton<LevelManager>.Instance.DisplayWorld);
         GameplayEvents.BossKilledEvent += GameplayEvents_BossKilledEvent;
         GameplayEvents.LevelFailedEvent += GameplayEvents_LevelFailedEvent;
@@ -118,17 +118,17 @@ public class GameScreen : KWCore.UI.Screen
 
     private void CheckTips()
     {
-        var cTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.tipTriggers;
+        var tipTriggers = Umbrella.Instance.GameSettings.GetGameSettings().gameplaySettings.tipTriggers;
         // Trigger values in settings include the "SceneName:" prefix, so the scene name must be
         // prefixed before comparing.
         var name = "SceneName:" + LevelManager.Instance.GetCurrentSceneName();
 
-        if (name == cTriggers.tipMultiEnemy)
+        if (name == tipTriggers.tipMultiEnemy)
         {
             m_tip.gameObject.SetActive(true);
             m_tip.text = Umbrella.Instance.Localisation.GetLocalisedString("Tutorial.UnlimitedBullets");
         }
-        else if (name == cTriggers.tipSelfShot)
+        else if (name == tipTriggers.tipSelfShot)
         {
             m_tip.gameObject.SetActive(true);
             m_tip.text = Umbrella.Instance.Localisation.GetLocalisedString("Tutorial.EnemiesHitThemselves");
@@ -147,7 +147,7 @@ public class GameScreen : KWCore.UI.Screen
         string anim = null;
         if (name == ftueTriggers.FTUE1)
         {
-            m_fute01 = true;
+            m_ftue01 = true;
             anim = ANIM_FTUE01;
         }
         else if (name == ftueTriggers.FTUE2)
@@ -264,7 +264,7 @@ public class GameScreen : KWCore.UI.Screen
         if (!MonoSingleton<LevelManager>.Instance.IsLevelBoss)
         {
             //Mute the retry button flashing before the level is failed
-            m_retyrButtonAnim.speed = 0;
+            m_retryButtonAnim.speed = 0;
 
             StartCoroutine(DelaySuccess(this.StageComplete));
             
@@ -453,7 +453,7 @@ public class GameScreen : KWCore.UI.Screen
         m_skipThisLevel = false;
 
         //Unmute the retry button flashing before the level is failed
-        m_retyrButtonAnim.speed = 1;
+        m_retryButtonAnim.speed = 1;
         m_retryButton.interactable = true;
         
     }

@@ -109,7 +109,7 @@ public class NoAdsButton : BaseBehaviour
         Umbrella.Instance.Analytics.SendEvent("no_ads_pressed");
         // Visibility is rechecked whatever the result, so a cancelled or failed purchase leaves
         // the button shown.
-        Umbrella.Instance.Market.BuyNoAds((poduct, result) => { ConfigButton(); });
+        Umbrella.Instance.Market.BuyNoAds((product, result) => { ConfigButton(); });
     }
 
     /// <summary>

@@ -167,7 +167,7 @@ namespace KWAds.Ads
 			MarketEvents.ProductPurchased -= HandleProductPurchased;
 		}
 
-		void ClasifyPlacementProvider(out AdsProviderBase providerObject, string providerName)
+		void ClassifyPlacementProvider(out AdsProviderBase providerObject, string providerName)
 		{
 			// Matching is case-insensitive. Only IronSource maps to a real network; any other
 			// name, including AppOnBoard and MoPub, gets a plain AdsProviderBase.
@@ -192,18 +192,18 @@ namespace KWAds.Ads
 			GameSettings gameSettings = Umbrella.Instance.GameSettings.GetGameSettings();
 			if(gameSettings.adsPlacementProvider != null)
 			{
-				// clasify
-				ClasifyPlacementProvider(out m_interstitialAdsProvider, gameSettings.adsPlacementProvider.interstitial);
-				ClasifyPlacementProvider(out m_bannerAdsProvider, gameSettings.adsPlacementProvider.banner);
-				ClasifyPlacementProvider(out m_rewardAdsProvider, gameSettings.adsPlacementProvider.reward);
-				ClasifyPlacementProvider(out m_playableAdsProvider, gameSettings.adsPlacementProvider.playable);
+				// classify
+				ClassifyPlacementProvider(out m_interstitialAdsProvider, gameSettings.adsPlacementProvider.interstitial);
+				ClassifyPlacementProvider(out m_bannerAdsProvider, gameSettings.adsPlacementProvider.banner);
+				ClassifyPlacementProvider(out m_rewardAdsProvider, gameSettings.adsPlacementProvider.reward);
+				ClassifyPlacementProvider(out m_playableAdsProvider, gameSettings.adsPlacementProvider.playable);
 			}
 			else
 			{
-				ClasifyPlacementProvider(out m_interstitialAdsProvider, IRONSOURCE_NAME);
-				ClasifyPlacementProvider(out m_bannerAdsProvider, IRONSOURCE_NAME);
-				ClasifyPlacementProvider(out m_rewardAdsProvider, IRONSOURCE_NAME);
-				ClasifyPlacementProvider(out m_playableAdsProvider, APPONBOARD_NAME);
+				ClassifyPlacementProvider(out m_interstitialAdsProvider, IRONSOURCE_NAME);
+				ClassifyPlacementProvider(out m_bannerAdsProvider, IRONSOURCE_NAME);
+				ClassifyPlacementProvider(out m_rewardAdsProvider, IRONSOURCE_NAME);
+				ClassifyPlacementProvider(out m_playableAdsProvider, APPONBOARD_NAME);
 			}
 			
 			// configure flags
