@@ -57,7 +57,6 @@ public class StageComplete : MonoBehaviour
         // A stage gem amount of 0 counts as gems disabled. The plain win animation plays, and the
         // caller's callback goes straight to the animator.
         bool gemsEnabled = gemSettings.gemsEnabled && gemSettings.stageCompleteGems > 0;
-        string animationName = !gemsEnabled ? ANIM_YOUWIN : ANIM_YOUWININTRO;
 
         if (gemsEnabled)
         {

@@ -171,8 +171,7 @@ namespace KWAds.Ads
 		{
 			// Matching is case-insensitive. Only IronSource maps to a real network; any other
 			// name, including AppOnBoard and MoPub, gets a plain AdsProviderBase.
-			string tempName = providerName.ToLower();
-			if(tempName == IRONSOURCE_NAME.ToLower())
+			if(providerName.ToLower() == IRONSOURCE_NAME.ToLower())
 			{
 				// All placements configured for IronSource share one instance.
 				if(m_ironsourceProvider == null)
@@ -367,9 +366,7 @@ namespace KWAds.Ads
 				}
 			
 				m_currentInterstitialLocation = location;
-				bool canShowCrossPromo = false;
-
-				canShowCrossPromo = m_crossPromotionCheckCanShow.CanShowCrossPromotionInterstitial() && !m_crossPromotionCheckCanShow.IsCrossPromotionCoolingDown();
+				bool canShowCrossPromo = m_crossPromotionCheckCanShow.CanShowCrossPromotionInterstitial() && !m_crossPromotionCheckCanShow.IsCrossPromotionCoolingDown();
 
 				bool isReady = m_interstitialAdsProvider.IsInterstitialReady();
 				// Not ready triggers a load for next time, but this call can still succeed through
@@ -654,7 +651,6 @@ namespace KWAds.Ads
 
 		private void BannerDisplayedSuccess()
 		{
-			m_bannerLoadingOrShowing = false;
 			m_bannerLoadingOrShowing = false;
 			StopBannerCountDownTimer();
 			LoadBanner();

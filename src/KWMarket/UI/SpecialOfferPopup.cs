@@ -54,7 +54,6 @@ namespace KWMarket.UI
             m_titleText.text = specialOffer.title;
             m_subtitleText.text = specialOffer.subtitle;
             m_bodyText.text = specialOffer.body;
-            Product previousProduct;
             // With no old product code, or a code whose product is not found, both old-price
             // labels are hidden.
             if (string.IsNullOrEmpty(specialOffer.oldProductCode))
@@ -65,7 +64,7 @@ namespace KWMarket.UI
             // Show the old price, if available, otherwise hide it.
             else
             {
-                previousProduct = Umbrella.Instance.Market.GetProductWithCode(specialOffer.oldProductCode);
+                Product previousProduct = Umbrella.Instance.Market.GetProductWithCode(specialOffer.oldProductCode);
                 if (previousProduct != null)
                 {
                     m_offerText.text = previousProduct.localizedPrice;
