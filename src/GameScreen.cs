@@ -73,6 +73,10 @@ public class GameScreen : KWCore.UI.Screen
     /// timer; ReloadScene and GameplayEvents_LevelTransitionFinished set it false.
     /// </summary>
     private bool m_skipThisLevel = true;
+    /// <summary>
+    /// Static so it outlives this screen: after a failed level reloads, the next instance's Start
+    /// reads it to show the skip check and fade out, then clears it.
+    /// </summary>
     private static bool s_failed;
 
     private void Awake()
@@ -402,10 +406,6 @@ public class GameScreen : KWCore.UI.Screen
         }
     }
 
-    /// <summary>
-    /// Static so it outlives this screen: after a failed level reloads, the next instance's Start
-    /// reads it to show the skip check and fade out, then clears it.
-    /// </summary>
     private void HideSkipButton()
     {
         m_skipLevelButton.SetActive(false);
