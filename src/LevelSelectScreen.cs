@@ -11,7 +11,4 @@ using KWGameSettings.GameSettings;
 /// </summary>
 public class LevelSelectScreen : KWCore.UI.Screen
 {
-    public LevelSelectScreen()
-    {
-    }
 }

@@ -10,10 +10,6 @@ public class MugShot : MonoBehaviour
     [SerializeField] private Text m_text = null;
     [SerializeField] private Text m_textLevel = null;
 
-    public MugShot()
-    {
-    }
-
     /// <summary>
     /// world is zero-based; world 0 is displayed as level 1 through "Generic.Level".
     /// </summary>
